@@ -1,0 +1,25 @@
+namespace SettingsExporter
+{
+	public static class GlobalVars
+	{
+		public static string Txt_previous;
+
+		public static System.IO.TextWriter file;
+		public static System.IO.StreamReader ConfigFile;
+
+		public static bool err = false;
+
+		public static Microsoft.Win32.RegistryKey RegKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Prilerel\SettingsExporter");
+		public static Microsoft.Win32.RegistryKey RgKey = null;
+
+
+		public static string FileName = RegKey.GetValue("BackupPath", @"\Storage Card\Backup\") + "MyBackup.reg";
+
+		public static int AllInOne = (int)RegKey.GetValue("SaveAllInOne", 1);
+		public static int BackupFile = (int)RegKey.GetValue("BackupFileIfExists", 1);
+		public static int SaveOnExit = (int)RegKey.GetValue("SaveOnExit", 1);
+
+		//-----------------------App Directory-----------------------------
+		public static string appFolder = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+	}
+}
