@@ -79,7 +79,7 @@ using System.Windows.Forms;
 		{
 			GlobalVars.err = false;
             string directory = Path.GetDirectoryName(GlobalVars.FileName);
-            if (directory.Contains("\\"))
+            if (directory.Contains("\\") || directory.Contains("/"))
                directory = Path.GetDirectoryName(GlobalVars.FileName) + "\\";
             else
                directory = "\\";
@@ -194,7 +194,7 @@ using System.Windows.Forms;
 			if (line.Contains("\\"))
 			{
 				firstPart = line.Substring(1, line.IndexOf("\\") - 1);
-				secondPart = line.Substring(line.IndexOf("\\"), line.IndexOf("]") - line.IndexOf("\\"));
+				secondPart = line.Substring(line.IndexOf("\\") + 1, line.IndexOf("]") - line.IndexOf("\\") - 1);
 			}
 			else
 			{
@@ -243,7 +243,7 @@ using System.Windows.Forms;
 			else
 			{
 				string file = GlobalVars.appFolder + "\\dotTaskMgr.exe";
-				string arguments = "/regxpkey " + GlobalVars.appFolder + "\\Regfile.reg " + s;
+				string arguments = "/regxpkey \"" + GlobalVars.appFolder + "\\Regfile.reg\" \"" + s + "\"";
 				Process process = Process.Start(file, arguments);
 				process.WaitForExit(60000);
 				if (process.HasExited)
@@ -356,6 +356,9 @@ using System.Windows.Forms;
 						break;
 
 					case RegistryValueKind.ExpandString:
+						parser = 0;
+						Txt = quote + "=" + "hex(2):" + StringToHexadecimal((string)RgKey.GetValue(RgName, null,
+							RegistryValueOptions.DoNotExpandEnvironmentNames)) + "00,00";
 						break;
 
 					case RegistryValueKind.DWord:

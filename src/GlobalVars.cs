@@ -20,6 +20,6 @@ namespace SettingsExporter
 		public static int SaveOnExit = (int)RegKey.GetValue("SaveOnExit", 1);
 
 		//-----------------------App Directory-----------------------------
-		public static string appFolder = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+		public static string appFolder = System.IO.Path.GetDirectoryName(new System.Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
 	}
 }

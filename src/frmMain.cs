@@ -59,7 +59,7 @@ namespace SettingsExporter
 
 			if(SFD.ShowDialog() == DialogResult.OK)
 			{
-				GlobalVars.FileName = SFD.FileName;
+				GlobalVars.FileName = SFD.FileName.Replace('/', '\\');
 				PathTxtBox.Text = GlobalVars.FileName;
 			}
 		}

@@ -49,7 +49,7 @@ namespace SettingsExporter
 
 		private void AssociateRegsButton_Click(object sender, System.EventArgs e)
 		{
-  		        Functions.AssociateWithZENRIVEX();
+  		        Functions.AssociateWithFDC();
 		}
 
 		/// <summary>
@@ -78,7 +78,7 @@ namespace SettingsExporter
 
 		private void AssociateRegs_Click(object sender, System.EventArgs e)
 		{
-      		        Functions.AssociateWithZENRIVEX();
+      		        Functions.AssociateWithFDC();
 		}
 
 		#region Code generé par le Concepteur Windows Form
