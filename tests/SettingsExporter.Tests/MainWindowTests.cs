@@ -2,7 +2,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using Microsoft.Win32;
 using SettingsExporter;
 using Xunit;
 using static TestSupport;
