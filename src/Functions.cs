@@ -77,7 +77,6 @@ using System.Windows.Forms;
 		//-------------------------------------------------------------------------------
 		public static void PrepareFile(string keysuffix)
 		{
-			GlobalVars.err = false;
             string directory = Path.GetDirectoryName(GlobalVars.FileName);
             if (directory.Contains("\\") || directory.Contains("/"))
                directory = Path.GetDirectoryName(GlobalVars.FileName) + "\\";
@@ -115,6 +114,7 @@ using System.Windows.Forms;
 			catch (System.Exception excpt)
 			{
 				GlobalVars.err = true;
+				GlobalVars.file = TextWriter.Null;
 				MessageBox.Show(excpt.Message);
 			}
 		}
@@ -188,6 +188,8 @@ using System.Windows.Forms;
 
 		private static void SetKeyName(string line)
 		{
+			if (GlobalVars.RgKey != null)
+				GlobalVars.RgKey.Close();
 			GlobalVars.RgKey = null;
 
 			string firstPart, secondPart;
@@ -250,6 +252,7 @@ using System.Windows.Forms;
 					Merge_File(GlobalVars.appFolder + "\\Regfile.reg");
 				else
 					process.Kill();
+				process.Close();
 			}
 		}
 
@@ -302,7 +305,7 @@ using System.Windows.Forms;
 			{
 				if (line == "")
 					return;
-				ParseValue(line, GlobalVars.RgKey);
+				ParseValue(line == "Default" ? "" : line, GlobalVars.RgKey);
 			}
 		}
 
@@ -315,7 +318,7 @@ using System.Windows.Forms;
 		private static void ParseValue(string RgName, RegistryKey RgKey)
 		{
 			string quote;
-			if (RgName == "Default")
+			if (RgName == "")
 				quote = "@";
 			else
 				quote = "\"" + RgName + "\"";
@@ -350,7 +353,7 @@ using System.Windows.Forms;
 										Txt += @"\" + "\r\n";
 								}
 								else
-									Txt = Txt.Remove(Txt.Length - 1, 1);
+									Txt += "00,00,00,00";
 							}
 						}
 						break;
@@ -367,7 +370,7 @@ using System.Windows.Forms;
 						break;
 
 					case RegistryValueKind.String:
-						Txt = quote + "=" + '\"' + RgKey.GetValue(RgName) + '\"';
+						Txt = quote + "=" + '\"' + ((string)RgKey.GetValue(RgName)).Replace("\\", "\\\\").Replace("\"", "\\\"") + '\"';
 						break;
 
 					case RegistryValueKind.Binary:
@@ -386,8 +389,12 @@ using System.Windows.Forms;
 						}
 						break;
 
+					case RegistryValueKind.QWord:
+						Txt = quote + "=" + "hex(b):" + BitConverter.ToString(BitConverter.GetBytes((long)RgKey.GetValue(RgName))).Replace('-', ',');
+						break;
+
 					case RegistryValueKind.Unknown:
-						Txt = quote + "=" + "hex(0):" + (string)RgKey.GetValue(RgName);
+						Txt = quote + "=" + "hex(0):" + BitConverter.ToString((byte[])RgKey.GetValue(RgName)).Replace('-', ',');
 						break;
 
 					default:
@@ -428,6 +435,14 @@ using System.Windows.Forms;
 					tmpStr = str.Substring(0, 1);
 					str = str.Remove(0, 1);
 					str = str + "0" + tmpStr + ",";
+				}
+				else if (str.Length == 5)
+				{
+					if (parser % 24 == 0)
+						str += @"\" + "\r\n";
+					tmpStr = str.Substring(0, 2);
+					str = str.Remove(0, 2);
+					str = str + tmpStr + ",";
 				}
 				data1 += str;
 				parser = parser + 1;
@@ -494,15 +509,19 @@ using System.Windows.Forms;
 			{
 				RegistryKey RExt = Registry.ClassesRoot.CreateSubKey(".reg");
 				RExt.SetValue("", "regfile");
+				RExt.Close();
 
 				RegistryKey RKey = Registry.ClassesRoot.CreateSubKey("regfile");
 				RKey.SetValue("", "Registry Entries");
+				RKey.Close();
 
 				RegistryKey RShell = Registry.ClassesRoot.CreateSubKey(@"regfile\DefaultIcon");
 				RShell.SetValue("", GlobalVars.appFolder + "\\dotTaskMgr.exe,-228");
+				RShell.Close();
 
 				RegistryKey RIcon = Registry.ClassesRoot.CreateSubKey(@"regfile\Shell\Open\Command");
-				RIcon.SetValue("", "\"" + GlobalVars.appFolder + "\\dotTaskMgr.exe\" %1");
+				RIcon.SetValue("", "\"" + GlobalVars.appFolder + "\\dotTaskMgr.exe\" \"%1\"");
+				RIcon.Close();
 
 				MessageBox.Show(".reg files now associated to fdcTaskManager.");
 			}

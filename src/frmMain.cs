@@ -73,7 +73,6 @@ namespace SettingsExporter
 				// The text box wins over the dialog choice, so a hand-edited path is what gets
 				// saved.
 				GlobalVars.FileName = PathTxtBox.Text;
-				Cursor.Current = Cursors.WaitCursor;
 
 				// Any character outside word characters, backslash, dot, space, underscore, '!'
 				// and '-' rejects the path. This includes ':', so a path like C:\out.reg fails.
@@ -90,6 +89,8 @@ namespace SettingsExporter
 					// Settings are reloaded so AllInOne reflects the options last saved, not only
 					// the in-memory values.
 					Functions.ReadRegSettings();
+					GlobalVars.err = false;
+					Cursor.Current = Cursors.WaitCursor;
 
 					if(GlobalVars.AllInOne==1) 
 					{

@@ -65,7 +65,7 @@ public class MainWindowTests
 	}
 
 	[Fact]
-	public void Save_FailedJobSaysSoAndDeletesTheOneFile()
+	public void Save_FailedJobSaysSoInBothModesAndDeletesTheOneFile()
 	{
 		string folder = NewFolder(out string unixFolder);
 		SetOptions(1, 1, 1);
@@ -76,6 +76,12 @@ public class MainWindowTests
 			Without(Lists + "Other.ini", () =>
 				Assert.Equal("Job failed, sorry", Answer(Find<Button>(main, "SaveFileButton").PerformClick).Last()));
 			Assert.False(File.Exists(unixFolder + "/failed.reg"));
+
+			// In separate files, a first file that cannot be written fails the job, and the others are still written.
+			SetOptions(0, 1, 1);
+			Directory.CreateDirectory(unixFolder + "/failed_System.reg");
+			Assert.Equal("Job failed, sorry", Answer(Find<Button>(main, "SaveFileButton").PerformClick).Last());
+			Assert.True(File.Exists(unixFolder + "/failed_Other.reg"));
 		}
 	}
 

@@ -16,9 +16,13 @@ public class SaveTests
 		using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\SettingsExporterTests"))
 		{
 			key.SetValue("Text", "plain");
+			key.SetValue("Path", @"C:\say ""hi""");
+			key.SetValue("", "unnamed");
+			key.SetValue("Default", "named");
+			key.SetValue("Big", 0x0102030405060708L, RegistryValueKind.QWord);
 			key.SetValue("Number", 30, RegistryValueKind.DWord);
 			key.SetValue("Bytes", new byte[] { 1, 2, 0xAB }, RegistryValueKind.Binary);
-			key.SetValue("Lines", new[] { "ab", "cd" }, RegistryValueKind.MultiString);
+			key.SetValue("Lines", new[] { "ab", "c\u4E2D" }, RegistryValueKind.MultiString);
 			key.SetValue("Expand", @"%HOME%\x", RegistryValueKind.ExpandString);
 			key.SetValue("preMidEnd", "all three");
 			key.SetValue("other", "none");
@@ -37,6 +41,7 @@ public class SaveTests
 	{
 		File.WriteAllLines(GlobalVars.appFolder + "/keys_Test.ini", list);
 		GlobalVars.FileName = NewFolder(out string unixFolder) + @"\test.reg";
+		GlobalVars.err = false;
 		Functions.PrepareFile("");
 		Assert.Empty(Answer(() => Functions.ReadConfigFile(@"\keys_Test.ini")));
 		GlobalVars.file.WriteLine("");
@@ -112,13 +117,17 @@ public class SaveTests
 	[Fact]
 	public void EachValueTypeIsWrittenInItsRegForm()
 	{
-		string text = Export("[" + Key + "]", "Text", "\"Number\"", "Bytes", "Lines", "Expand");
+		string text = Export("[" + Key + "]", "Text", "\"Number\"", "Bytes", "Lines", "Expand", "Path", "Big", "Default");
 		Assert.Contains("[" + Key + "]\n", text, StringComparison.OrdinalIgnoreCase);
 		Assert.Contains("\"Text\"=\"plain\"\n", text);
 		Assert.Contains("\"Number\"=dword:1E\n", text);
 		Assert.Contains("\"Bytes\"=hex:\\\n01,02,AB\n", text);
-		Assert.Contains("\"Lines\"=hex(7):\\\n61,00,62,00,00,00,63,00,64,00\n", text);
+		Assert.Contains("\"Lines\"=hex(7):\\\n61,00,62,00,00,00,63,00,2D,4E,00,00,00,00\n", text);
 		Assert.Contains("\"Expand\"=hex(2):25,00,48,00,4F,00,4D,00,45,00,25,00,5C,00,78,00,00,00\n", text);
+		Assert.Contains("\"Path\"=\"C:\\\\say \\\"hi\\\"\"\n", text);
+		Assert.Contains("\"Big\"=hex(b):08,07,06,05,04,03,02,01\n", text);
+		Assert.Contains("@=\"unnamed\"\n", text);
+		Assert.DoesNotContain("=\"named\"", text);
 	}
 
 	[Theory]
@@ -175,7 +184,7 @@ public class SaveTests
 			options.Close();
 		}
 		Assert.Equal("regfile", Registry.ClassesRoot.OpenSubKey(".reg").GetValue(""));
-		Assert.Equal("\"" + appFolder + "\\dotTaskMgr.exe\" %1",
+		Assert.Equal("\"" + appFolder + "\\dotTaskMgr.exe\" \"%1\"",
 			Registry.ClassesRoot.OpenSubKey(@"regfile\Shell\Open\Command").GetValue(""));
 	}
 }
