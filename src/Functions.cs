@@ -428,21 +428,13 @@ using System.Windows.Forms;
 						str += @"\" + "\r\n";
 					str += "00,";
 				}
-				else if (str.Length == 4)
+				else
 				{
 					if (parser % 24 == 0)
 						str += @"\" + "\r\n";
-					tmpStr = str.Substring(0, 1);
-					str = str.Remove(0, 1);
-					str = str + "0" + tmpStr + ",";
-				}
-				else if (str.Length == 5)
-				{
-					if (parser % 24 == 0)
-						str += @"\" + "\r\n";
-					tmpStr = str.Substring(0, 2);
-					str = str.Remove(0, 2);
-					str = str + tmpStr + ",";
+					tmpStr = str.Substring(0, str.IndexOf(",") - 2);
+					str = str.Remove(0, tmpStr.Length);
+					str = str + tmpStr.PadLeft(2, '0') + ",";
 				}
 				data1 += str;
 				parser = parser + 1;
