@@ -507,13 +507,13 @@ using System.Windows.Forms;
 				RKey.SetValue("", "Registry Entries");
 				RKey.Close();
 
-				RegistryKey RShell = Registry.ClassesRoot.CreateSubKey(@"regfile\DefaultIcon");
-				RShell.SetValue("", GlobalVars.appFolder + "\\dotTaskMgr.exe,-228");
-				RShell.Close();
-
-				RegistryKey RIcon = Registry.ClassesRoot.CreateSubKey(@"regfile\Shell\Open\Command");
-				RIcon.SetValue("", "\"" + GlobalVars.appFolder + "\\dotTaskMgr.exe\" \"%1\"");
+				RegistryKey RIcon = Registry.ClassesRoot.CreateSubKey(@"regfile\DefaultIcon");
+				RIcon.SetValue("", GlobalVars.appFolder + "\\dotTaskMgr.exe,-228");
 				RIcon.Close();
+
+				RegistryKey RShell = Registry.ClassesRoot.CreateSubKey(@"regfile\Shell\Open\Command");
+				RShell.SetValue("", "\"" + GlobalVars.appFolder + "\\dotTaskMgr.exe\" \"%1\"");
+				RShell.Close();
 
 				MessageBox.Show(".reg files now associated to fdcTaskManager.");
 			}
