@@ -8,7 +8,7 @@ using Microsoft.Win32;
 using System.Windows.Forms;
 	public static class Functions
 	{
-		private static int parser = 0;
+		private static int byteCount = 0;
 		
 		private static string Txt;
 		private static string Tmp;
@@ -333,23 +333,23 @@ using System.Windows.Forms;
 
 					case RegistryValueKind.MultiString:
 						{
-							parser = 0;
+							byteCount = 0;
 							string[] Str = (string[])RgKey.GetValue(RgName);
 							GlobalVars.file.Write("{0}={1}", quote, "hex(7):");
 							for (int i = 0; i < Str.Length; i++)
 							{
-								if (parser % 24 == 0)
+								if (byteCount % 24 == 0)
 									Txt += @"\" + "\r\n";
 								Txt += StringToHexadecimal(Str[i]);
 								if (i < Str.Length - 1)
 								{
 									Txt += "00,";
-									parser = parser + 1;
-									if (parser % 24 == 0)
+									byteCount = byteCount + 1;
+									if (byteCount % 24 == 0)
 										Txt += @"\" + "\r\n";
 									Txt += "00,";
-									parser = parser + 1;
-									if (parser % 24 == 0)
+									byteCount = byteCount + 1;
+									if (byteCount % 24 == 0)
 										Txt += @"\" + "\r\n";
 								}
 								else
@@ -359,7 +359,7 @@ using System.Windows.Forms;
 						break;
 
 					case RegistryValueKind.ExpandString:
-						parser = 0;
+						byteCount = 0;
 						Txt = quote + "=" + "hex(2):" + StringToHexadecimal((string)RgKey.GetValue(RgName, null,
 							RegistryValueOptions.DoNotExpandEnvironmentNames)) + "00,00";
 						break;
@@ -376,13 +376,13 @@ using System.Windows.Forms;
 					case RegistryValueKind.Binary:
 						{
 							Tmp = null;
-							byte[] ExpStr = (byte[])RgKey.GetValue(RgName);
-							for (int i = 0; i < ExpStr.Length; i++)
+							byte[] bytes = (byte[])RgKey.GetValue(RgName);
+							for (int i = 0; i < bytes.Length; i++)
 							{
 								if (i % 24 == 0)
 									Tmp += @"\" + "\r\n";
-								Tmp += string.Format("{0:X2}", ExpStr[i]);
-								if (i < ExpStr.Length - 1)
+								Tmp += string.Format("{0:X2}", bytes[i]);
+								if (i < bytes.Length - 1)
 									Tmp += ",";
 							}
 							Txt = quote + "=" + "hex:" + Tmp;
@@ -415,33 +415,33 @@ using System.Windows.Forms;
 		//-----------------------------------------------------------------------
 		private static string StringToHexadecimal(string Data)
 		{
-			string str, data1 = "", tmpStr;
+			string str, hex = "", highByte;
 			char[] Char = Data.ToCharArray();
 			for (int i = 0; i < Char.Length; i++)
 			{
 				char C = Char[i];
 				str = string.Format("{0:X2}", Convert.ToUInt32(C)) + ",";
-				parser = parser + 1;
+				byteCount = byteCount + 1;
 				if (str.Length == 3)
 				{
-					if (parser % 24 == 0)
+					if (byteCount % 24 == 0)
 						str += @"\" + "\r\n";
 					str += "00,";
 				}
 				else
 				{
-					if (parser % 24 == 0)
+					if (byteCount % 24 == 0)
 						str += @"\" + "\r\n";
-					tmpStr = str.Substring(0, str.IndexOf(",") - 2);
-					str = str.Remove(0, tmpStr.Length);
-					str = str + tmpStr.PadLeft(2, '0') + ",";
+					highByte = str.Substring(0, str.IndexOf(",") - 2);
+					str = str.Remove(0, highByte.Length);
+					str = str + highByte.PadLeft(2, '0') + ",";
 				}
-				data1 += str;
-				parser = parser + 1;
-				if (parser % 24 == 0)
-					data1 += @"\" + "\r\n";
+				hex += str;
+				byteCount = byteCount + 1;
+				if (byteCount % 24 == 0)
+					hex += @"\" + "\r\n";
 			}
-			return data1;
+			return hex;
 		}
 
 		//------------------------------- Merge File ----------------------------
