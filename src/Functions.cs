@@ -91,10 +91,9 @@ using System.Windows.Forms;
 				file.Attributes = FileAttributes.Normal;
 				if (GlobalVars.BackupFile == 1)
 				{
-					string s = Path.GetFileName(FilePath);
 					if (Path.HasExtension(FilePath))
 					{
-						s = directory + Path.GetFileNameWithoutExtension(FilePath) + "_old" + Path.GetExtension(FilePath);
+						string s = directory + Path.GetFileNameWithoutExtension(FilePath) + "_old" + Path.GetExtension(FilePath);
 						File.Copy(FilePath, s, true);
 					}
 					else
@@ -140,7 +139,7 @@ using System.Windows.Forms;
 						{
 							if (line.Contains("[") && line.Contains("]"))
 								AnalyzeKey(line);
-							else if (char.IsLetterOrDigit(Convert.ToChar(line.Substring(0, 1))) ||
+							else if (char.IsLetterOrDigit(line[0]) ||
                                       line.StartsWith("\"") || (line.StartsWith("*") && !line.Contains("[")))
                             {
                               if (GlobalVars.RgKey != null && line != "\"\"")
@@ -365,8 +364,7 @@ using System.Windows.Forms;
 						break;
 
 					case RegistryValueKind.DWord:
-						Tmp = string.Format("{0:X}", (int)RgKey.GetValue(RgName));
-						Txt = quote + "=" + "dword:" + Tmp;
+						Txt = quote + "=" + "dword:" + string.Format("{0:X}", (int)RgKey.GetValue(RgName));
 						break;
 
 					case RegistryValueKind.String:
@@ -398,9 +396,8 @@ using System.Windows.Forms;
 						break;
 
 					default:
-						string type1 = Convert.ToString(RgKey.GetValueKind(RgName));
 						string Value = Convert.ToString(RgKey.GetValue(RgName));
-						Txt = quote + "=" + type1 + ":" + Value;
+						Txt = quote + "=" + type + ":" + Value;
 						break;
 				}
 				GlobalVars.file.WriteLine(Txt);

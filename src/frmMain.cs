@@ -258,7 +258,7 @@ namespace SettingsExporter
 			this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
 			resources.ApplyResources(this, "$this");
-			this.BackColor = System.Drawing.Color.FromArgb(((System.Byte)(64)), ((System.Byte)(64)), ((System.Byte)(64)));
+			this.BackColor = System.Drawing.Color.FromArgb(64, 64, 64);
 			this.Controls.Add(this.checkOther);
 			this.Controls.Add(this.label1);
 			this.Controls.Add(this.SaveFileButton);

@@ -175,7 +175,7 @@ namespace SettingsExporter
 			this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
 			this.AutoScroll = true;
-			this.BackColor = System.Drawing.Color.FromArgb(((System.Byte)(64)), ((System.Byte)(64)), ((System.Byte)(64)));
+			this.BackColor = System.Drawing.Color.FromArgb(64, 64, 64);
 			this.ClientSize = new System.Drawing.Size(240, 294);
 			this.Controls.Add(this.AssociateRegs);
 			this.Controls.Add(this.checkBackupFile);
