@@ -27,10 +27,10 @@ using System.Windows.Forms;
 				if (TmpText.Contains("\\"))
 				{
 					TmpText = TmpText.Remove(TmpText.LastIndexOf("\\") + 1, TmpText.Length-TmpText.LastIndexOf("\\") - 1);
-					GlobalVars.RegKey.SetValue("BackupPath", TmpText);				
+					GlobalVars.SettingsKey.SetValue("BackupPath", TmpText);				
 				}
 				else
-					GlobalVars.RegKey.SetValue("BackupPath","\\");
+					GlobalVars.SettingsKey.SetValue("BackupPath","\\");
 			}
 		}
 		 
@@ -43,19 +43,19 @@ using System.Windows.Forms;
 		public static void UpdateRegSettings()
 		{
 			if (GlobalVars.SaveOnExit == 1)
-				GlobalVars.RegKey.SetValue("SaveOnExit", 1, RegistryValueKind.DWord);
+				GlobalVars.SettingsKey.SetValue("SaveOnExit", 1, RegistryValueKind.DWord);
 			else
-				GlobalVars.RegKey.SetValue("SaveOnExit", 0, RegistryValueKind.DWord);
+				GlobalVars.SettingsKey.SetValue("SaveOnExit", 0, RegistryValueKind.DWord);
 
 			if (GlobalVars.AllInOne == 1)
-				GlobalVars.RegKey.SetValue("SaveAllInOne", 1, RegistryValueKind.DWord);
+				GlobalVars.SettingsKey.SetValue("SaveAllInOne", 1, RegistryValueKind.DWord);
 			else
-				GlobalVars.RegKey.SetValue("SaveAllInOne", 0, RegistryValueKind.DWord);
+				GlobalVars.SettingsKey.SetValue("SaveAllInOne", 0, RegistryValueKind.DWord);
 
 			if (GlobalVars.BackupFile == 1)
-				GlobalVars.RegKey.SetValue("BackupFileIfExists", 1, RegistryValueKind.DWord);
+				GlobalVars.SettingsKey.SetValue("BackupFileIfExists", 1, RegistryValueKind.DWord);
 			else
-				GlobalVars.RegKey.SetValue("BackupFileIfExists", 0, RegistryValueKind.DWord);
+				GlobalVars.SettingsKey.SetValue("BackupFileIfExists", 0, RegistryValueKind.DWord);
 		}
 
 		//---------------------- Read Reg Settings -------------------------------
@@ -65,9 +65,9 @@ using System.Windows.Forms;
 		//---------------------------------------------------------------------------
 		public static void ReadRegSettings()
 		{
-			GlobalVars.AllInOne = (int)GlobalVars.RegKey.GetValue("SaveAllInOne", 1);
-			GlobalVars.BackupFile = (int)GlobalVars.RegKey.GetValue("BackupFileIfExists", 1);
-			GlobalVars.SaveOnExit = (int)GlobalVars.RegKey.GetValue("SaveOnExit", 1);
+			GlobalVars.AllInOne = (int)GlobalVars.SettingsKey.GetValue("SaveAllInOne", 1);
+			GlobalVars.BackupFile = (int)GlobalVars.SettingsKey.GetValue("BackupFileIfExists", 1);
+			GlobalVars.SaveOnExit = (int)GlobalVars.SettingsKey.GetValue("SaveOnExit", 1);
 		}
 
 		//--------------------------------- Prepare File -------------------------------

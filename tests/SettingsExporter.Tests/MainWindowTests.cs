@@ -97,9 +97,9 @@ public class MainWindowTests
 			Find<RadioButton>(dialog, "radio2").Checked = true;
 			Find<CheckBox>(dialog, "checkBackupFile").Checked = false;
 			Find<Button>(dialog, "Back").PerformClick();
-			Assert.Equal(0, GlobalVars.RegKey.GetValue("SaveAllInOne"));
-			Assert.Equal(0, GlobalVars.RegKey.GetValue("BackupFileIfExists"));
-			Assert.Equal(1, GlobalVars.RegKey.GetValue("SaveOnExit"));
+			Assert.Equal(0, GlobalVars.SettingsKey.GetValue("SaveAllInOne"));
+			Assert.Equal(0, GlobalVars.SettingsKey.GetValue("BackupFileIfExists"));
+			Assert.Equal(1, GlobalVars.SettingsKey.GetValue("SaveOnExit"));
 
 			options.PerformClick();
 			dialog = Application.OpenForms.OfType<frmOptions>().Single();
@@ -136,6 +136,6 @@ public class MainWindowTests
 			main.Menu.MenuItems[1].PerformClick();
 			Assert.True(main.IsDisposed);
 		}
-		Assert.Equal(@"\tmp\exit1\", GlobalVars.RegKey.GetValue("BackupPath"));
+		Assert.Equal(@"\tmp\exit1\", GlobalVars.SettingsKey.GetValue("BackupPath"));
 	}
 }
